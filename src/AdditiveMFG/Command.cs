@@ -24,6 +24,11 @@ namespace AdditiveMFG
         protected MouseEvents m_mouseEvents;
         protected TriadEvents m_triadEvents;
         protected bool m_commandIsRunning;
+        // The button's names and texts, given by each command
+        protected string m_displayName;
+        protected string m_internalName;
+        protected string m_descriptionText;
+        protected string m_toolTipText;
 
         // Properties
         protected AdditiveMFGAddInServer AdditiveMFGAddInServer
@@ -49,6 +54,25 @@ namespace AdditiveMFG
             m_triadEvents = null;
             m_commandIsRunning = false;
         }
+        /// <summary>
+        /// Makes the command's button through the host's control definitions and adds it to
+        /// buttonDefinitions, unless that is null.
+        /// </summary>
+        public void CreateButton(ObjectCollection buttonDefinitions)
+        {
+            m_application = AdditiveMFGAddInServer.InventorApplication;
+            m_buttonDefinition = m_application.CommandManager.ControlDefinitions.AddButtonDefinition(m_displayName,
+                                                                                                    m_internalName,
+                                                                                                    CommandTypesEnum.kQueryOnlyCmdType,
+                                                                                                    AdditiveMFGAddInServer.AddInCLSIDString,
+                                                                                                    m_descriptionText,
+                                                                                                    m_toolTipText);
+            m_buttonDefinition_OnExecute_Delegate = new ButtonDefinitionSink_OnExecuteEventHandler(ButtonDefinition_OnExecute);
+            m_buttonDefinition.OnExecute += m_buttonDefinition_OnExecute_Delegate;
+            m_buttonDefinition.OnHelp += OnHelp;
+            buttonDefinitions?.Add(m_buttonDefinition);
+        }
+
         /// <summary>
         /// Does nothing until a button definition exists, so a theme change before the UI is built
         /// is ignored.

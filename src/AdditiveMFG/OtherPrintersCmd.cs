@@ -15,6 +15,11 @@ namespace AdditiveMFG
             // One dialog is created with the command and reused every time the button is clicked.
             m_selectPrintersDlg = new PrintersDlg(additiveMFGAddInServer);
 
+            m_displayName = Properties.Resources.OtherPrinters;
+            m_internalName = CmdNameOtherPrinters;
+            m_descriptionText = Properties.Resources.OtherPrintersTooltip;
+            m_toolTipText = Properties.Resources.SelectPrinterTooltipExpanded;
+
         }
 
         /// <summary>This function is called when the command's button is executed.</summary>

@@ -128,10 +128,6 @@ namespace AdditiveMFG
                     }
                 }
             }
-            // This runs even when nothing changed, so the drop-down always shows the active
-            // printer's button.
-            UpdateButton(AdditiveMFGAddInServer.ActivePrinterDefinition.InternalName);
-
             foreach (string internalNameKey in AdditiveMFGAddInServer.PrinterDefinitions.Keys)
             {
                 var definitionData = AdditiveMFGAddInServer.PrinterDefinitions[internalNameKey];
@@ -175,6 +171,10 @@ namespace AdditiveMFG
                 }
                 definitionData.DefaultPrinter = definitionData.DefaultPrinterChange;
             }
+
+            // This runs even when nothing changed, and after the buttons of new favourites are made,
+            // so the drop-down always shows the active printer's button.
+            UpdateButton(AdditiveMFGAddInServer.ActivePrinterDefinition.InternalName);
 
             // Saving comes after every staged value is committed, so the file matches the dialog.
             AdditiveMFGAddInServer.WritePrinters();
@@ -677,6 +677,12 @@ namespace AdditiveMFG
             // Each command registers itself under its printer's internal name. OK and UpdateButton
             // look it up there.
             additiveMFGAddInServer.SelectPrinterCmds.Add(DefinitionData.InternalName, this);
+            additiveMFGAddInServer.InventorApplication.ApplicationEvents.OnApplicationOptionChange += OnApplicationOptionChange;
+
+            m_displayName = printerDef.ModelName;
+            m_internalName = "AMF3DPrinter" + m_commandCount++;
+            m_descriptionText = Properties.Resources.SelectThisPrinter;
+            m_toolTipText = Properties.Resources.SelectThisPrinter;
         }
 
 
