@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace Inventor
 {
-    public enum DocumentTypeEnum { kPartDocumentObject = 12290 }
+    public enum DocumentTypeEnum { kPartDocumentObject }
     public enum EventTimingEnum { kBefore, kAfter }
     public enum EnvironmentStateEnum { kActivateEnvironmentState }
     public enum HandlingCodeEnum { kEventNotHandled, kEventHandled, kEventCanceled }
@@ -96,7 +96,7 @@ namespace Inventor
 
     public class ObjectCollection : List<object> { }
 
-    public class Document
+    public abstract class Document
     {
         public DocumentTypeEnum DocumentType { get; protected set; }
     }

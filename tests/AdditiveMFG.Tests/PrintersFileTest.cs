@@ -38,7 +38,6 @@ namespace AdditiveMFG.Tests
             try
             {
                 HostSession host = new HostSession();
-                Directory.CreateDirectory(Path.GetDirectoryName(host.UserFile));
                 WriteUserFile(host, Printer("Own A", "1", "145.5"));
                 host.Enter3DPrint();
                 Assert.Equal(145.5, host.AddIn.PrinterDefinitions["Own A"].Width);
