@@ -55,8 +55,7 @@ namespace AdditiveMFG.Tests
         {
             Exception failure = null;
             bool seen = false;
-            TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
+            string output;
             using (Timer timer = new Timer { Interval = 100 })
             {
                 timer.Tick += (sender, e) =>
@@ -70,14 +69,12 @@ namespace AdditiveMFG.Tests
                     catch (Exception ex) { failure = ex; modal.Close(); }
                 };
                 timer.Start();
-                Console.SetOut(output);
-                try { action(); }
-                finally { Console.SetOut(console); }
+                output = Capture(action);
             }
             if (failure != null)
                 throw new Exception("in the modal window", failure);
             Assert.True(seen, "no modal window opened");
-            return output.ToString();
+            return output;
         }
 
         public static string Capture(Action action)
