@@ -235,9 +235,9 @@ namespace AdditiveMFG
                     return;
                 }
 
-                try
+                foreach (XmlElement xmlPrinterE in node.SelectNodes("Printer"))
                 {
-                    foreach (XmlElement xmlPrinterE in node.SelectNodes("Printer"))
+                    try
                     {
                         // create a new inventor printer instance
                         PrinterDefinition printer = new PrinterDefinition();
@@ -305,15 +305,14 @@ namespace AdditiveMFG
                             (string.Compare(xmlPrinterE.GetAttribute("favorite"), "1", true) == 0))
                             printer.Favorite = true;
 
-                        // Add throws when two entries share an internal name. The inner catch then
-                        // stops the loop, so the printers already read are kept and the rest are
-                        // dropped.
+                        // Add throws when two entries share an internal name. Like an unreadable
+                        // number, the inner catch then skips only this entry, so the rest are kept.
                         PrinterDefinitions.Add(printer.InternalName, printer);
                     }
-                }
-                catch (Exception ex)
-                {
-                    MessageBox.Show(ex.ToString());
+                    catch (Exception ex)
+                    {
+                        MessageBox.Show(ex.ToString());
+                    }
                 }
             }
             catch (Exception ex)
@@ -625,7 +624,8 @@ namespace AdditiveMFG
                                 if (!m_selectPrinterCmds.ContainsKey(strInternalName))
                                     strInternalName = InventorApplication._DefaultPrinter3DName;
                                 
-                                SelectPrinterCmd cmd = m_selectPrinterCmds[strInternalName];
+                                // A default that is not in the list either leaves cmd null.
+                                m_selectPrinterCmds.TryGetValue(strInternalName, out SelectPrinterCmd cmd);
                                 if (cmd != null &&
                                     SelectPrinterCmd.m_mainButtonControl != null)
                                 {

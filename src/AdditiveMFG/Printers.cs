@@ -70,7 +70,11 @@ namespace AdditiveMFG
         {
             // 96 DPI is the Windows 100% baseline. At or below it the resource image is used
             // unscaled. At 144 DPI the magnifier is 1.5, so a 16-pixel side becomes 24.
-            float dpiX = Graphics.FromHwnd(IntPtr.Zero).DpiX;
+            float dpiX;
+            using (Graphics graphics = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                dpiX = graphics.DpiX;
+            }
             if (dpiX <= BASIC_COEFFICIENT)
             {
                 return;
@@ -190,16 +194,16 @@ namespace AdditiveMFG
         }
 
         /// <summary>
-        /// Depth-first, first match wins, and the match is a substring test. A name contained in
-        /// another can select the wrong model. Manufacturer nodes have a null Tag and are only
-        /// descended. Null is returned when nothing matches, which clears the selection.
+        /// Depth-first, first match wins, and the internal name must match whole. Manufacturer
+        /// nodes have a null Tag and are only descended. Null is returned when nothing matches,
+        /// which clears the selection.
         /// </summary>
         private TreeNode SearchNodes(TreeNodeCollection nodes, string strNameToSearch)
         {
             TreeNode foundNode = null;
             foreach (TreeNode node in nodes)
             {
-                if (node.Tag != null && ((PrinterDefinition)node.Tag).InternalName.Contains(strNameToSearch))
+                if (node.Tag != null && ((PrinterDefinition)node.Tag).InternalName == strNameToSearch)
                 {
                     foundNode = node;
                     break;
@@ -213,13 +217,13 @@ namespace AdditiveMFG
             return foundNode;
         }
 
-        private static bool m_bInitializedDialog = false;
+        private bool m_bInitializedDialog = false;
 
         private void InitializePrinterList()
         {
-            // The flag is static, so the tree is built and the staged flags are copied from saved
-            // state only on the first load in the process. Later loads only reselect the active
-            // printer.
+            // The tree is built on the first load of this dialog. Every load copies the staged
+            // flags from saved state, so a cancelled edit is not applied by a later OK, and
+            // reselects the active printer.
             if (!m_bInitializedDialog)
             {
                 m_bInitializedDialog = true;
@@ -239,8 +243,6 @@ namespace AdditiveMFG
                         defDataList = new List<PrinterDefinition>();
                         manufacturers.Add(defData.ManufacturerName, defDataList);
                     }
-                    defData.DefaultPrinterChange = defData.DefaultPrinter;
-                    defData.FavoritePrinterChange = defData.Favorite;
                     defDataList.Add(defData);
                 }
                 foreach (var manufacturerKVPairs in manufacturers)
@@ -261,12 +263,20 @@ namespace AdditiveMFG
                     PrinterList.Update();
                 }
             }
+            foreach (PrinterDefinition defData in AdditiveMFGAddInServer.PrinterDefinitions.Values)
+            {
+                defData.DefaultPrinterChange = defData.DefaultPrinter;
+                defData.FavoritePrinterChange = defData.Favorite;
+            }
 
             string curPrinterName = AdditiveMFGAddInServer.ActivePrinterDefinition.InternalName;
             TreeNode curPrinterNode = SearchNodes(PrinterList.Nodes, curPrinterName);
             // Keeps the current printer highlighted while the tree lacks focus.
             PrinterList.HideSelection = false;
             PrinterList.SelectedNode = curPrinterNode;
+            // Reselecting the node already selected raises no AfterSelect, so the check boxes are
+            // refreshed from the staged flags here.
+            PopulateProperties(curPrinterNode?.Tag as PrinterDefinition);
         }
 
         private void PrintersDlg_Load(object sender, EventArgs e)
@@ -328,7 +338,7 @@ namespace AdditiveMFG
         private void checkBoxFavorite_CheckedChanged(object sender, EventArgs e)
         {
             TreeNode printerNode = PrinterList.SelectedNode;
-            if (printerNode.Tag != null)
+            if (printerNode?.Tag != null)
             {
                 PrinterDefinition printerDef = (PrinterDefinition)printerNode.Tag;
                 if (printerDef != null)
@@ -341,7 +351,7 @@ namespace AdditiveMFG
         private void checkBoxDefault_CheckedChanged(object sender, EventArgs e)
         {
             TreeNode printerNode = PrinterList.SelectedNode;
-            if (printerNode.Tag != null)
+            if (printerNode?.Tag != null)
             {
                 PrinterDefinition printerDef = (PrinterDefinition)printerNode.Tag;
                 if (printerDef != null)
@@ -379,7 +389,7 @@ namespace AdditiveMFG
         private void checkBoxUseInCurrent_CheckedChanged(object sender, EventArgs e)
         {
             TreeNode printerNode = PrinterList.SelectedNode;
-            if (printerNode.Tag != null)
+            if (printerNode?.Tag != null)
             {
                 PrinterDefinition printerDef = (PrinterDefinition)printerNode.Tag;
                 if (printerDef != null)

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using AdditiveMFG;
 using Inventor;
@@ -21,8 +20,6 @@ namespace AdditiveMFG.Tests
         {
             AppData = appData ?? Path.Combine(Path.GetTempPath(), "amfg-" + Guid.NewGuid().ToString("N"));
             System.Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", AppData);
-            // Each session stands for a new host process, in which the dialog builds its tree anew.
-            typeof(PrintersDlg).GetField("m_bInitializedDialog", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 
             Application = new Inventor.Application();
             Application.ApplicationAddIns.Add(new ApplicationAddIn("{" + typeof(AdditiveMFGAddInServer).GUID + "}"));

@@ -53,6 +53,12 @@ namespace AdditiveMFG.Tests
             Assert.Equal(new[] { "Ultimaker S5", "Original Prusa MK4", "Form 3+", "Other Printers" }, next.Buttons);
             Assert.Equal("Formlabs Form 3+", next.Application._DefaultPrinter3DName);
             Assert.Equal(new[] { "Formlabs Form 3+" }, next.AddIn.PrinterDefinitions.Values.Where(p => p.DefaultPrinter).Select(p => p.InternalName));
+            // The new session's dialog builds its own tree.
+            OpenDialog(next, dialog =>
+            {
+                Assert.Equal("Form 3+", Find<TreeView>(dialog, "PrinterList").SelectedNode?.Text);
+                Find<Button>(dialog, "m_btnCancel").PerformClick();
+            });
         }
 
         [Fact]
@@ -77,6 +83,19 @@ namespace AdditiveMFG.Tests
             Assert.Equal(new[] { "Ultimaker S5", "Original Prusa MK4", "Other Printers" }, host.Buttons);
             Assert.Equal("Prusa MK4", host.Part._Printer3DName);
             Assert.Equal("Prusa MK4", host.Application._DefaultPrinter3DName);
+
+            // Reopened after a Cancel on the active printer, the dialog shows and OK applies the saved flags.
+            OpenDialog(host, dialog =>
+            {
+                Tick(dialog, "checkBoxFavorite", false);
+                Find<Button>(dialog, "m_btnCancel").PerformClick();
+            });
+            OpenDialog(host, dialog =>
+            {
+                Assert.True(Find<CheckBox>(dialog, "checkBoxFavorite").Checked);
+                Find<Button>(dialog, "m_btnOK").PerformClick();
+            });
+            Assert.Equal(new[] { "Ultimaker S5", "Original Prusa MK4", "Other Printers" }, host.Buttons);
         }
 
         [Fact]

@@ -52,15 +52,15 @@ namespace AdditiveMFG.Tests
         }
 
         [Fact]
-        public void ADuplicateInternalNameKeepsThePrintersBeforeIt()
+        public void ADuplicateInternalNameSkipsOnlyThatEntry()
         {
             HostSession host = new HostSession();
             WriteUserFile(host, Printer("Own A", "1"), Printer("Own B", "1"), Printer("Own A", "0"), Printer("Own C", "1"));
 
             HostSession.WhileModal(host.Enter3DPrint, box => box.Close());
 
-            Assert.Equal(new[] { "Own A", "Own B" }, host.AddIn.PrinterDefinitions.Keys);
-            Assert.Equal(new[] { "Own A", "Own B", "Other Printers" }, host.Buttons);
+            Assert.Equal(new[] { "Own A", "Own B", "Own C" }, host.AddIn.PrinterDefinitions.Keys);
+            Assert.Equal(new[] { "Own A", "Own B", "Own C", "Other Printers" }, host.Buttons);
         }
     }
 }
