@@ -33,8 +33,8 @@ namespace AdditiveMFG
         private static bool? _isInDevelopment;
 
         /// <summary>
-        /// Filled outside this file; the environment change handler indexes it by the part's
-        /// printer name and throws if that name is missing.
+        /// Filled by InitializePrinters; each SelectPrinterCmd adds itself under its printer's
+        /// internal name.
         /// </summary>
         Dictionary<string, SelectPrinterCmd> m_selectPrinterCmds;
         ObjectCollection m_buttonDefinitionsPrinters;
@@ -44,7 +44,7 @@ namespace AdditiveMFG
         UserInputEvents     m_userInputEvents;
 
         /// <summary>
-        /// Never read or set here; InitializeUI relies on m_bInitializedUI alone.
+        /// Set by InitializePrinters, so the printers are read only once.
         /// </summary>
         private bool m_bInitializedPrinters = false;
         private bool m_bInitializedUI = false;
