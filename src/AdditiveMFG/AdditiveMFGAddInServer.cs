@@ -582,7 +582,7 @@ namespace AdditiveMFG
                 foreach (ApplicationAddIn addIn in InventorApplication.ApplicationAddIns)
                 {
                     // Identify our add-in. We assume the same CLSID is used for 32-bit and 64-bit versions.
-                    if (string.Equals(addIn.ClassIdString, "{4e2d52fb-8288-4427-b912-20ef97f073c9}", StringComparison.OrdinalIgnoreCase))
+                    if (string.Equals(addIn.ClassIdString, AddInCLSIDString, StringComparison.OrdinalIgnoreCase))
                     {
                         m_MFGAppAddIn = addIn;
                         break;
