@@ -242,14 +242,11 @@ namespace AdditiveMFG
                         // create a new inventor printer instance
                         PrinterDefinition printer = new PrinterDefinition();
 
-                        string strValue = xmlPrinterE.GetAttribute("internalName");
-                        printer.InternalName = strValue;
+                        printer.InternalName = xmlPrinterE.GetAttribute("internalName");
 
-                        strValue = xmlPrinterE.GetAttribute("modelName");
-                        printer.ModelName = strValue;
+                        printer.ModelName = xmlPrinterE.GetAttribute("modelName");
 
-                        strValue = xmlPrinterE.GetAttribute("manufacturer");
-                        printer.ManufacturerName = strValue;
+                        printer.ManufacturerName = xmlPrinterE.GetAttribute("manufacturer");
 
                         if (xmlPrinterE.HasAttribute("technology")) 
                             printer.PrinterTechnology = xmlPrinterE.GetAttribute("technology");
@@ -262,32 +259,24 @@ namespace AdditiveMFG
 
                         if (xmlPrinterE.HasAttribute("depth")) 
                         {
-                            string strStringValue = xmlPrinterE.GetAttribute("depth");
                             // Numbers are always read and written with the invariant culture, so a
                             // file written under one locale still loads under another.
-                            double doubleValue = double.Parse(strStringValue, CultureInfo.InvariantCulture);
-                            printer.Depth = doubleValue;
+                            printer.Depth = double.Parse(xmlPrinterE.GetAttribute("depth"), CultureInfo.InvariantCulture);
                         }
 
                         if (xmlPrinterE.HasAttribute("width")) 
                         {
-                            string strStringValue = xmlPrinterE.GetAttribute("width");
-                            double doubleValue = double.Parse(strStringValue, CultureInfo.InvariantCulture);
-                            printer.Width = doubleValue;
+                            printer.Width = double.Parse(xmlPrinterE.GetAttribute("width"), CultureInfo.InvariantCulture);
                         }
 
                         if (xmlPrinterE.HasAttribute("height")) 
                         {
-                            string strStringValue = xmlPrinterE.GetAttribute("height");
-                            double doubleValue = double.Parse(strStringValue, CultureInfo.InvariantCulture);
-                            printer.Height = doubleValue;
+                            printer.Height = double.Parse(xmlPrinterE.GetAttribute("height"), CultureInfo.InvariantCulture);
                         }
 
                         if (xmlPrinterE.HasAttribute("thicknessThreshold"))
                         {
-                            string strStringValue = xmlPrinterE.GetAttribute("thicknessThreshold");
-                            double doubleValue = double.Parse(strStringValue, CultureInfo.InvariantCulture);
-                            printer.ThicknessThreshold = doubleValue;
+                            printer.ThicknessThreshold = double.Parse(xmlPrinterE.GetAttribute("thicknessThreshold"), CultureInfo.InvariantCulture);
                         }
 
                         // If more than one entry is marked as default, the last one read wins the
@@ -530,10 +519,9 @@ namespace AdditiveMFG
 
                 // A blank 16x16 bitmap is used for both sizes if a resource icon turns out to be
                 // empty.
-                Bitmap standardBitmap = new Bitmap(16, 16);
-                Image standardIcon = standardBitmap;
+                Image standardIcon = new Bitmap(16, 16);
 
-                Image largeIcon = standardBitmap;
+                Image largeIcon = standardIcon;
 
                 Icon standardArrowNEIcon = IsDarkTheme ? Properties.Resources.INV_3DPrint_OtherPrinters_16x16_amber_cobalt_dark :
                                                          Properties.Resources.INV_3DPrint_OtherPrinters_16x16_amber_cobalt_light;
@@ -629,7 +617,7 @@ namespace AdditiveMFG
                                 if (cmd != null &&
                                     SelectPrinterCmd.m_mainButtonControl != null)
                                 {
-                                    ButtonDefinition buttonDef = (ButtonDefinition)cmd.ButtonDefinition;
+                                    ButtonDefinition buttonDef = cmd.ButtonDefinition;
                                     if (buttonDef == null)
                                     {
                                         // The printer button is created on demand and added to the
@@ -641,7 +629,7 @@ namespace AdditiveMFG
                                                                                                      true,
                                                                                                      Command.CmdNameOtherPrinters,
                                                                                                      true);
-                                        buttonDef = (ButtonDefinition)cmd.ButtonDefinition;
+                                        buttonDef = cmd.ButtonDefinition;
                                     }
                                     if (buttonDef != null)
                                     {

@@ -421,7 +421,7 @@ namespace AdditiveMFG
         private void m_F1Help(object sender, HelpEventArgs hlpevent)
         {
             // Only F1 raised on the form itself is marked handled.
-            if ((Control)sender == this)
+            if (sender == this)
             {
                 DisplayOtherPrintersDialogHelp();
                 hlpevent.Handled = true;
