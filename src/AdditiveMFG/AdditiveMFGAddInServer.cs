@@ -523,17 +523,17 @@ namespace AdditiveMFG
 
                 Image largeIcon = standardIcon;
 
-                Icon standardArrowNEIcon = IsDarkTheme ? Properties.Resources.INV_3DPrint_OtherPrinters_16x16_amber_cobalt_dark :
-                                                         Properties.Resources.INV_3DPrint_OtherPrinters_16x16_amber_cobalt_light;
-                if (!standardArrowNEIcon.Size.IsEmpty)
+                Icon standardOtherPrintersIcon = IsDarkTheme ? Properties.Resources.INV_3DPrint_OtherPrinters_16x16_amber_cobalt_dark :
+                                                               Properties.Resources.INV_3DPrint_OtherPrinters_16x16_amber_cobalt_light;
+                if (!standardOtherPrintersIcon.Size.IsEmpty)
                 {
-                    standardIcon = standardArrowNEIcon.ToBitmap();
+                    standardIcon = standardOtherPrintersIcon.ToBitmap();
                 }
-                Icon arrowNEIcon = IsDarkTheme ? Properties.Resources.INV_3DPrint_OtherPrinters_32x32_amber_cobalt_dark :
-                                                 Properties.Resources.INV_3DPrint_OtherPrinters_32x32_amber_cobalt_light;
-                if (!arrowNEIcon.Size.IsEmpty)
+                Icon largeOtherPrintersIcon = IsDarkTheme ? Properties.Resources.INV_3DPrint_OtherPrinters_32x32_amber_cobalt_dark :
+                                                            Properties.Resources.INV_3DPrint_OtherPrinters_32x32_amber_cobalt_light;
+                if (!largeOtherPrintersIcon.Size.IsEmpty)
                 {
-                    largeIcon = arrowNEIcon.ToBitmap();
+                    largeIcon = largeOtherPrintersIcon.ToBitmap();
                 }
 
                 stdole.IPictureDisp standardIconPic = ImageToPictureConverter.Convert(standardIcon);
